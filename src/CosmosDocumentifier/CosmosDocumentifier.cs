@@ -154,8 +154,8 @@ namespace CosmosDocumentifier
 
 			try
 			{
-				StringDefinition stringDefinition = StringDefinition.LoadDefinition(interfaceDirectory + @"\Cosmos\CosmosStrings.lua");
-				stringDefinition.AddDefinition(interfaceDirectory + @"\AddOns\Cosmos\CosmosStrings.lua");
+				StringDefinition stringDefinition = StringDefinition.LoadDefinition(Path.Combine(interfaceDirectory, "Cosmos", "CosmosStrings.lua"));
+				stringDefinition.AddDefinition(Path.Combine(interfaceDirectory, "AddOns", "Cosmos", "CosmosStrings.lua"));
 				
 				stringDefinition.AddDefinitions(interfaceDirectory, "localization.lua");
 				stringDefinition.AddDefinitions(interfaceDirectory, "localisation.lua");
