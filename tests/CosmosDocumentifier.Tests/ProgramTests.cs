@@ -9,7 +9,7 @@ namespace CosmosDocumentifier.Tests
 	// The four jobs, each run through LuaHandler.Main as the built program in a working folder of its own.
 	public class ProgramTests
 	{
-		public static string SampleInterface = Path.Combine(AppContext.BaseDirectory, "Interface");
+		private static string SampleInterface = Path.Combine(AppContext.BaseDirectory, "Interface");
 
 		// Returns what the program printed, and the XML and HTML files it wrote (null when not written).
 		private static string Run(out string xml, out string html, params string[] args)
