@@ -68,7 +68,7 @@ namespace CosmosDocumentifier
 				
 				if(name == "End of Options") return null;
 				
-				return String.Format(format, name, description, id);
+				return String.Format(format, System.Security.SecurityElement.Escape(name), System.Security.SecurityElement.Escape(description), System.Security.SecurityElement.Escape(id));
 			}
 			catch(Exception e)
 			{
@@ -309,12 +309,12 @@ namespace CosmosDocumentifier
 			{
 				if(inMultiLineComment == true)
 				{
-					if(luaCode[i] == ']' && luaCode.Length > i && luaCode[i+1] == ']') inMultiLineComment = false;
+					if(luaCode[i] == ']' && luaCode.Length > i+1 && luaCode[i+1] == ']') inMultiLineComment = false;
 					i++;
 					continue;
 				}
 				
-				if(luaCode[i] == '[' && luaCode.Length > i && luaCode[i+1] == '[')
+				if(luaCode[i] == '[' && luaCode.Length > i+1 && luaCode[i+1] == '[')
 				{
 					inMultiLineComment = true;
 					i++;
@@ -328,7 +328,7 @@ namespace CosmosDocumentifier
 					continue;
 				}
 				
-				if(luaCode[i] == '-' && luaCode.Length > i && luaCode[i+1] == '-')
+				if(luaCode[i] == '-' && luaCode.Length > i+1 && luaCode[i+1] == '-')
 				{
 					inInlineComment = true;
 					i++;
@@ -361,14 +361,14 @@ namespace CosmosDocumentifier
 				
 				if(pos != -1)
 				{
-					if(luaFile.LastIndexOf("function", pos, pos) == pos-9) 
+					if(luaFile.LastIndexOf("function", pos, pos+1) == pos-9) 
 					{
 						pos += function.Length;
 						continue;
 					}
 					pos += function.Length;
 					noParantheses = false;
-					for(int i = 0; i < LuaHandler.FUNCTION_NAME_PARANTHESIS_MAX_DISTANCE; i++)
+					for(int i = 0; i < LuaHandler.FUNCTION_NAME_PARANTHESIS_MAX_DISTANCE && pos+i < luaFile.Length; i++)
 					{
 						if(luaFile[pos+i] == '(')
 						{
@@ -421,7 +421,7 @@ namespace CosmosDocumentifier
 								lastPos = pos+1;
 							}
 						}
-						else if(luaFile[pos] == ',')
+						else if(luaFile[pos] == ',' && par == 1)
 						{
 							functionCallAndParameters.Add(luaFile.Substring(lastPos, pos-lastPos).Trim());
 							lastPos = pos+1;

@@ -68,6 +68,7 @@ namespace CosmosDocumentifier
 			}			
 			if(name != null)
 			{
+				name = System.Net.WebUtility.HtmlEncode(name);
 				name = name.Replace("\\n ", "\n");
 				name = name.Replace("\\n", "\n");
 			}

@@ -38,7 +38,7 @@ namespace CosmosDocumentifier
 		
 		public void AddDefinitions(string directory, string pattern)
 		{
-			string[] files = Directory.GetFiles(directory, pattern);
+			string[] files = Directory.GetFiles(directory, pattern, new EnumerationOptions() { MatchCasing = MatchCasing.CaseInsensitive });
 			
 			foreach(string file in files)
 			{
@@ -126,11 +126,12 @@ namespace CosmosDocumentifier
 						line.IndexOf(SOUGHT_LANGUAGE_ALT) > -1)
 					{
 						okaySoWeFoundCorrectLA = false;
+						inTheFunctionFor = 0;
 					}
 					else
 					{
 						okaySoWeFoundCorrectLA = true;
-						if(line.IndexOf("elseif") <= -1) inTheFunctionFor++;
+						if(line.IndexOf("elseif") <= -1 || inTheFunctionFor == 0) inTheFunctionFor++;
 						continue;
 					}
 					

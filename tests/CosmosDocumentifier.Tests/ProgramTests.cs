@@ -68,13 +68,13 @@ namespace CosmosDocumentifier.Tests
 			Assert.Equal("Main Options", sections[0].Attributes["name"].Value);
 			Assert.Equal(@"Options of the sample addon.\nSet them in the Cosmos window.", sections[0].Attributes["description"].Value);
 
-			XmlNodeList features = root.SelectNodes("Section/Features/Feature");
+			XmlNodeList features = root.SelectNodes("//Feature");
 			Assert.Equal(3, features.Count);
 			Assert.Equal("COS_SAMPLE_ENABLE", features[0]["id"].InnerText);
 			Assert.Equal("Enable sample", features[0]["name"].InnerText);
 			Assert.Equal("Turns the sample addon on.", features[0]["description"].InnerText);
 			Assert.Equal("Frame size", features[1]["name"].InnerText);
-			Assert.Equal("Sets the size of the sample frame.", features[1]["description"].InnerText);
+			Assert.Equal("Sets the <size> & shape of the sample frame.", features[1]["description"].InnerText);
 			Assert.Equal("Greeting", features[2]["name"].InnerText);
 			Assert.Equal("Says hello, then goodbye", features[2]["description"].InnerText);
 			Assert.DoesNotContain("End of Options", xml);
@@ -89,7 +89,7 @@ namespace CosmosDocumentifier.Tests
 			Assert.Contains("<LI><A href=\"#COS_SAMPLE_SEPARATOR\">Main Options</A></LI>", html);
 			Assert.Contains("<A name=\"COS_SAMPLE_SEPARATOR\"><H2>Main Options</H2></A>", html);
 			Assert.Contains("<P>Options of the sample addon.\nSet them in the Cosmos window.</P>", html);
-			Assert.Contains("<A name=\"COS_SAMPLE_SIZE\">Frame size</A>\n<UL>\n<LI>Sets the size of the sample frame.</LI>", html);
+			Assert.Contains("<A name=\"COS_SAMPLE_SIZE\">Frame size</A>\n<UL>\n<LI>Sets the &lt;size&gt; &amp; shape of the sample frame.</LI>", html);
 		}
 
 		[Fact]

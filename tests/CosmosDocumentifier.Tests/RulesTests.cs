@@ -22,13 +22,26 @@ namespace CosmosDocumentifier.Tests
 				+ "end\n"
 				+ "if ( GetLocale() == \"enUS\" ) then\n"
 				+ "\tE = \"english\";\n"
-				+ "end\n";
+				+ "elseif ( GetLocale() == \"deDE\" ) then\n"
+				+ "\tE = \"deutsch\";\n"
+				+ "end\n"
+				+ "if ( GetLocale() == \"deDE\" ) then\n"
+				+ "\tF = \"deutsch\";\n"
+				+ "elseif ( GetLocale() == \"enUS\" ) then\n"
+				+ "\tF = \"english\";\n"
+				+ "end\n"
+				+ "if ( GetLocale() == \"frFR\" ) then\n"
+				+ "\tF = \"francais\";\n"
+				+ "end\n"
+				+ "G = \"g\"\n";
 			StringDefinition sd = StringDefinition.LoadDefinition(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(lua))));
 			Assert.Equal("\"a\"", sd.Definitions["A"]);
 			Assert.False(sd.Definitions.ContainsKey("B"));
 			Assert.False(sd.Definitions.ContainsKey("C"));
 			Assert.Equal("\"d\"", sd.Definitions["D"]);
 			Assert.Equal("\"english\"", sd.Definitions["E"]);
+			Assert.Equal("\"english\"", sd.Definitions["F"]);
+			Assert.Equal("\"g\"", sd.Definitions["G"]);
 		}
 	}
 
@@ -37,10 +50,10 @@ namespace CosmosDocumentifier.Tests
 		[Fact]
 		public void SplitsArgumentsAtCommasOutsideStringsUntilTheCallCloses()
 		{
-			ArrayList calls = LuaHandler.GetFunctionCallAndParameters("Register(a, Get(b), \"x, (y)\", TEXT(K))", "Register");
+			ArrayList calls = LuaHandler.GetFunctionCallAndParameters("Register(a, Get(b, c), \"x, (y)\", TEXT(K))", "Register");
 			Assert.Single(calls);
 			ArrayList args = ((FunctionContainer)calls[0]).FunctionArgs;
-			Assert.Equal(new object[] { "a", "Get(b)", "\"x, (y)\"", "TEXT(K)" }, args.ToArray());
+			Assert.Equal(new object[] { "a", "Get(b, c)", "\"x, (y)\"", "TEXT(K)" }, args.ToArray());
 		}
 
 		[Fact]
@@ -53,6 +66,7 @@ namespace CosmosDocumentifier.Tests
 				File.WriteAllText(Path.Combine(folder, "Addon", "Addon.lua"), "x = 1;\nfunction Register(a)\nend\nRegisterAll(b)\n-- Register(c)\n--[[\nRegister(d)\n]]\nRegister(e)\n");
 				File.WriteAllText(Path.Combine(folder, "Addon", "CosmosTest.lua"), "Register(f)\n");
 				File.WriteAllText(Path.Combine(folder, "Addon", "Addon.txt"), "Register(g)\n");
+				File.WriteAllText(Path.Combine(folder, "Addon", "Bindings.lua"), "-- key bindings [");
 				ArrayList calls = LuaHandler.GetFunctionCallAndParametersFromDirectory(folder, "Register");
 				Assert.Single(calls);
 				Assert.Equal("Register(e)", calls[0].ToString());
