@@ -82,14 +82,12 @@ namespace CosmosDocumentifier
 			int tmp = 0;
 			
 			
-			bool doIt = true;
-			
 			bool inCommentBlock = false;
 			
-			bool okaySoWeFoundCorrectLA = true;
-			int inTheFunctionFor = 0;
+			bool skippingOtherLocale = true;
+			int otherLocaleDepth = 0;
 			
-			while(doIt == true)
+			while(true)
 			{
 				line = streamReader.ReadLine();
 				
@@ -125,24 +123,24 @@ namespace CosmosDocumentifier
 					if(line.IndexOf(SOUGHT_LANGUAGE) > -1 ||
 						line.IndexOf(SOUGHT_LANGUAGE_ALT) > -1)
 					{
-						okaySoWeFoundCorrectLA = false;
-						inTheFunctionFor = 0;
+						skippingOtherLocale = false;
+						otherLocaleDepth = 0;
 					}
 					else
 					{
-						okaySoWeFoundCorrectLA = true;
-						if(line.IndexOf("elseif") <= -1 || inTheFunctionFor == 0) inTheFunctionFor++;
+						skippingOtherLocale = true;
+						if(line.IndexOf("elseif") <= -1 || otherLocaleDepth == 0) otherLocaleDepth++;
 						continue;
 					}
 					
 					
 				}
 				
-				if(okaySoWeFoundCorrectLA == true)
+				if(skippingOtherLocale == true)
 				{
 					if(line.Trim().EndsWith("end")) 
 					{
-						inTheFunctionFor--;
+						otherLocaleDepth--;
 						continue;
 					}
 					
@@ -162,16 +160,16 @@ namespace CosmosDocumentifier
 							{
 								line = string.Empty;
 							}
-							inTheFunctionFor--;
+							otherLocaleDepth--;
 						}
 					}
 					
-					if(inTheFunctionFor > 0) 
+					if(otherLocaleDepth > 0) 
 					{
 						continue;
 					}
-					okaySoWeFoundCorrectLA = false;
-					inTheFunctionFor = 0;					
+					skippingOtherLocale = false;
+					otherLocaleDepth = 0;					
 				}
 				
 				tmp = line.IndexOf("=");
@@ -184,7 +182,7 @@ namespace CosmosDocumentifier
 					line = line.Substring(0, tmp).Trim();
 					if(line.EndsWith("=")) line = line.Substring(0, line.Length-1).Trim();
 					
-					if(okaySoWeFoundCorrectLA == false) sd.mDefinitions[line] = val;
+					if(skippingOtherLocale == false) sd.mDefinitions[line] = val;
 				}
 			}
 			}
