@@ -32,21 +32,21 @@ namespace CosmosDocumentifier
 				}
 				if(key.StartsWith("\""))
 				{
-					string fnutts = key.Substring(key.IndexOf("\""), key.LastIndexOf("\""));
-					if(stringDefinition.Definitions.ContainsKey(fnutts)) return stringDefinition.Definitions[fnutts].ToString();
+					string keyInQuotes = key.Substring(key.IndexOf("\""), key.LastIndexOf("\""));
+					if(stringDefinition.Definitions.ContainsKey(keyInQuotes)) return stringDefinition.Definitions[keyInQuotes].ToString();
 				}				
 			}
 			return key;
 		}
 		
-		private static string StripFnutts(string str)
+		private static string StripQuotes(string str)
 		{
 			if(str.StartsWith("\"")) str = str.Substring(1);
 			if(str.EndsWith("\"")) str = str.Substring(0, str.Length-1);
 			return str;
 		}
 		
-		private static string GetThingyAsXML(string format, StringDefinition stringDefinition, FunctionContainer fc)
+		private static string GetFunctionCallAsXML(string format, StringDefinition stringDefinition, FunctionContainer fc)
 		{
 			try
 			{
@@ -56,9 +56,9 @@ namespace CosmosDocumentifier
 				
 				try
 				{
-					id          = StripFnutts(GetDefinitionOrRawString(stringDefinition, fc.FunctionArgs[FUNCTION_ID_PARAMETER_INDEX].ToString()));
-					name        = StripFnutts(GetDefinitionOrRawString(stringDefinition, fc.FunctionArgs[FUNCTION_NAME_PARAMETER_INDEX].ToString()));
-					description = StripFnutts(GetDefinitionOrRawString(stringDefinition, fc.FunctionArgs[FUNCTION_DESCRIPTION_PARAMETER_INDEX].ToString()));
+					id          = StripQuotes(GetDefinitionOrRawString(stringDefinition, fc.FunctionArgs[FUNCTION_ID_PARAMETER_INDEX].ToString()));
+					name        = StripQuotes(GetDefinitionOrRawString(stringDefinition, fc.FunctionArgs[FUNCTION_NAME_PARAMETER_INDEX].ToString()));
+					description = StripQuotes(GetDefinitionOrRawString(stringDefinition, fc.FunctionArgs[FUNCTION_DESCRIPTION_PARAMETER_INDEX].ToString()));
 				}
 				catch(Exception)
 				{
@@ -181,8 +181,7 @@ namespace CosmosDocumentifier
 						
 							if(section == "\"SEPARATOR\"" || section == "SEPARATOR")
 							{
-								xmlLine = "";
-								xmlLine = GetThingyAsXML("\t<Section id=\"{2}\" name=\"{0}\" description=\"{1}\">", stringDefinition, fc);
+								xmlLine = GetFunctionCallAsXML("\t<Section id=\"{2}\" name=\"{0}\" description=\"{1}\">", stringDefinition, fc);
 								if(xmlLine != null)
 								{
 									if(sectionOpen)
@@ -199,7 +198,7 @@ namespace CosmosDocumentifier
 							else
 							{
 								xmlLine = "";
-								xmlLine += GetThingyAsXML("\t\t\t<Feature>\r\n\t\t\t\t<id>{2}</id>\r\n\t\t\t\t<name>{0}</name>\r\n\t\t\t\t<description>{1}</description>\r\n\t\t\t</Feature>", stringDefinition, fc);
+								xmlLine += GetFunctionCallAsXML("\t\t\t<Feature>\r\n\t\t\t\t<id>{2}</id>\r\n\t\t\t\t<name>{0}</name>\r\n\t\t\t\t<description>{1}</description>\r\n\t\t\t</Feature>", stringDefinition, fc);
 							}
 						}
 						if(xmlLine != null) textWriter.WriteLine(xmlLine);
@@ -352,7 +351,7 @@ namespace CosmosDocumentifier
 			
 			bool noParantheses = false;
 			
-			ArrayList lastFunction = new ArrayList();
+			ArrayList functionCalls = new ArrayList();
 			
 			while(pos > -1)
 			{
@@ -396,16 +395,16 @@ namespace CosmosDocumentifier
 					
 					lastPos = pos;
 					
-					bool stringDelimiterFlush = false;
+					bool inString = false;
 					
 					while(pos < luaFile.Length && par > 0)
 					{
 						if(luaFile[pos] == '"' && pos > 0 && luaFile[pos-1] != '\\') 
 						{
-							if(stringDelimiterFlush == true) stringDelimiterFlush = false;
-							else stringDelimiterFlush = true;
+							if(inString == true) inString = false;
+							else inString = true;
 						}
-						if(stringDelimiterFlush)
+						if(inString)
 						{
 							pos++;
 							continue;
@@ -428,11 +427,11 @@ namespace CosmosDocumentifier
 						}
 						pos++;
 					}
-					lastFunction.Add(new FunctionContainer(function, functionCallAndParameters));
+					functionCalls.Add(new FunctionContainer(function, functionCallAndParameters));
 				}
 			}
 			
-			return lastFunction;
+			return functionCalls;
 		}
 	}
 }
