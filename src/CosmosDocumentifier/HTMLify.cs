@@ -42,7 +42,7 @@ namespace CosmosDocumentifier
 			return GenerateHTMLFromRoot(xmlRoot, HTMLIFY_DEFAULT_NAME);
 		}
 		
-		public static string GetNodeThingy(XmlNode xmlNode, string identifier)
+		public static string GetNodeValue(XmlNode xmlNode, string identifier)
 		{
 			string name = null;
 			
@@ -78,23 +78,23 @@ namespace CosmosDocumentifier
 		
 		public static string GetNodeId(XmlNode xmlNode)
 		{
-			return GetNodeThingy(xmlNode, "id");
+			return GetNodeValue(xmlNode, "id");
 		}
 		public static string GetNodeName(XmlNode xmlNode)
 		{
-			return GetNodeThingy(xmlNode, "name");
+			return GetNodeValue(xmlNode, "name");
 		}
 		public static string GetNodeAuthor(XmlNode xmlNode)
 		{
-			return GetNodeThingy(xmlNode, "author");
+			return GetNodeValue(xmlNode, "author");
 		}
 		public static string GetNodeInterface(XmlNode xmlNode)
 		{
-			return GetNodeThingy(xmlNode, "interface");
+			return GetNodeValue(xmlNode, "interface");
 		}
 		public static string GetNodeDescription(XmlNode xmlNode)
 		{
-			return GetNodeThingy(xmlNode, "description");
+			return GetNodeValue(xmlNode, "description");
 		}
 		
 		public static string GenerateHTMLFromRoot(XmlElement xmlRoot, string name)
